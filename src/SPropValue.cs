@@ -13,7 +13,7 @@ namespace ECMCommander.UI.Preview
 		[FieldOffset(0)]
 		int ulPropTag;
 		/// <summary>
-		/// Reads the same 32 bits as ulPropTag.
+		/// Reads the low 16 bits of ulPropTag, where a MAPI tag keeps its property type.
 		/// </summary>
 		[FieldOffset(0)]
 		public PropType propType;

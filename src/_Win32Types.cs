@@ -15,6 +15,45 @@ namespace ECMCommander.UI.Preview
         STREAM_SEEK_END = 0x2
     }
 
+    [ComImport]
+    [Guid("0000000B-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IStorage
+    {
+    }
+
+    [Flags]
+    public enum STGM
+    {
+        STGM_DIRECT = 0x00000000,
+        STGM_READ = 0x00000000,
+        STGM_WRITE = 0x00000001,
+        STGM_READWRITE = 0x00000002,
+        STGM_SHARE_EXCLUSIVE = 0x00000010,
+        STGM_SHARE_DENY_WRITE = 0x00000020,
+        STGM_SHARE_DENY_READ = 0x00000030,
+        STGM_SHARE_DENY_NONE = 0x00000040,
+        STGM_TRANSACTED = 0x00010000
+    }
+
+    public enum STGTY
+    {
+        STGTY_STREAM = 2
+    }
+
+    public enum LOCKTYPE
+    {
+        LOCK_EXCLUSIVE = 2
+    }
+
+    /// <summary>
+    /// The property type that a MAPI tag keeps in its low 16 bits.
+    /// </summary>
+    public enum PropType : ushort
+    {
+        PT_UNICODE = 0x001F
+    }
+
     /// <summary>
     /// Pack = 4 with sequential layout fixes the field offsets native code expects; reordering
     /// fields changes the layout.
@@ -287,6 +326,13 @@ namespace ECMCommander.UI.Preview
           [In] ref Guid lpInterface,
           [In, MarshalAs(UnmanagedType.U4)] uint ulFlags,
           [Out, MarshalAs(UnmanagedType.Interface)] out IAttach lppAttach);
+    }
+
+    [ComImport]
+    [Guid("00020308-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IAttach : IMAPIProp
+    {
     }
 
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects
+{
+    /// <summary>
+    /// The notes of an image preview, held by PreviewImageControl.NoteItems.
+    /// </summary>
+    public class ELONoteCollection
+    {
+    }
+}
