@@ -11,8 +11,8 @@ using System.Runtime.InteropServices;
 public class AcrobatServices : IDisposable
 {
     /// <summary>
-    /// Holds the single open document; reassigned on every OpenPDFDocument call and set back to
-    /// null by CloseDocument.
+    /// Holds the single open document; OpenPDFDocument closes it before opening the next one, and
+    /// CloseDocument sets it back to null.
     /// </summary>
     private CAcroPDDoc _Document = null;
     private CAcroPDPage _CurrentPage = null;
@@ -344,10 +344,14 @@ public class AcrobatServices : IDisposable
         // Checked before creating the COM object so a missing file never starts an Acrobat
         // instance.
         if (!File.Exists(fileName)) throw new FileNotFoundException();
+        CloseDocument();
         _Document = (CAcroPDDoc)Activator.CreateInstance(Type.GetTypeFromProgID("AcroExch.PDDoc"));
-        // The int status returned by Open is not checked; a file that exists but fails to open is
-        // only noticed on later calls.
-        _Document.Open(fileName);
+        // Open returns zero for a file that exists but is no PDF it can open.
+        if (_Document.Open(fileName) == 0)
+        {
+            _Document = null;
+            throw new IOException("Acrobat could not open " + fileName);
+        }
         _currentFileName = fileName;
     }
 

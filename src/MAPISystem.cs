@@ -71,9 +71,13 @@ namespace ECMCommander.UI.Preview
             MAPIInitialize = GetProcAddressMAPIInitialize(libHandle, "MAPIInitialize@4");
             MAPIUninitialize = GetProcAddressMAPIUninitialize(libHandle, "MAPIUninitialize");
             int result = 0;
-            // Any nonzero HRESULT is fatal. The library stays loaded because DLLHandle is not yet
-            // set, so Dispose will not free it.
-            if ((result = MAPIInitialize(IntPtr.Zero)) != 0) throw new Exception(string.Format("Error initializing the MAPI System: {0}", result));
+            // Any nonzero HRESULT is fatal. DLLHandle is not yet set, so the library is freed here
+            // rather than by Dispose.
+            if ((result = MAPIInitialize(IntPtr.Zero)) != 0)
+            {
+                FreeLibrary(libHandle);
+                throw new Exception(string.Format("Error initializing the MAPI System: {0}", result));
+            }
             Malloc = MAPIGetDefaultMalloc();
             // Assigned last so Dispose only uninitializes and frees a library whose initialization
             // succeeded.

@@ -15,7 +15,8 @@ namespace ECMCommander.UI.Preview
 		#region Disposable
 
 		/// <summary>
-		/// Dispose closes the wrapped stream, including one passed in by the caller.
+		/// Dispose closes the wrapped stream, including one passed in by the caller, but a clone
+		/// leaves the stream it shares open.
 		/// </summary>
 		~ManagedIStream()
 		{
@@ -24,7 +25,7 @@ namespace ECMCommander.UI.Preview
 
 		public void Dispose()
 		{
-			if (m_stream != null)
+			if (m_stream != null && !m_isClone)
 			{
 				m_stream.Close();
 			}
@@ -48,11 +49,11 @@ namespace ECMCommander.UI.Preview
 
 		/// <summary>
 		/// The clone shares the wrapped stream and its position but starts with its own empty write
-		/// buffer.
+		/// buffer, and does not close the stream when it is disposed.
 		/// </summary>
 		public void Clone(out IStream ppstm)
 		{
-			ppstm = new ManagedIStream(this.m_stream);
+			ppstm = new ManagedIStream(this.m_stream) { m_isClone = true };
 		}
 
 		/// <summary>
@@ -140,5 +141,6 @@ namespace ECMCommander.UI.Preview
 
 		private Stream m_stream = null;
 		private MemoryStream m_buffer = new MemoryStream();
+		private bool m_isClone = false;
 	}
 }

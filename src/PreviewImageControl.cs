@@ -422,6 +422,11 @@ namespace ECMCommander.UI.Preview
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                Unload();
+                m_thumbnailImageList?.Dispose();
+            }
             base.Dispose(disposing);
         }
 

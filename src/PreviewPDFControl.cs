@@ -117,6 +117,15 @@ namespace ECMCommander.UI.Preview
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Unload();
+            }
+            base.Dispose(disposing);
+        }
+
         private void InitializeViewer()
         {
             m_viewer = new PdfViewer

@@ -125,6 +125,12 @@ namespace ECMCommander.UI.Preview
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+            {
+                // After the view, which draws through the player, is gone.
+                m_mediaPlayer?.Dispose();
+                m_libVLC?.Dispose();
+            }
         }
 
         private void InitializeComponent()

@@ -55,13 +55,14 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Pack = 4 with sequential layout fixes the field offsets native code expects; reordering
-    /// fields changes the layout.
+    /// Sequential layout with the default packing gives the field offsets native code expects, on
+    /// 32 and 64 bits; reordering fields changes the layout.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack = 4)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct OLEVERB
     {
         public int Verb;
+        [MarshalAs(UnmanagedType.LPWStr)]
         public string VerbName;
         public uint Flags;
         public uint Attributes;
@@ -94,7 +95,7 @@ namespace ECMCommander.UI.Preview
         [PreserveSig]
         int Reset();
 
-        void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumOLEVERB enumUnknown);
+        void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumSTATSTG enumUnknown);
     }
 
     /// <summary>

@@ -91,6 +91,7 @@ namespace Tests
                 stream.Clone(out IStream clone);
                 clone.Read(read, 1, IntPtr.Zero);
                 Assert.Equal(4, read[0]);
+                ((IDisposable)clone).Dispose();
 
                 stream.Seek(-1, (int)STREAM_SEEK.STREAM_SEEK_END, IntPtr.Zero);
                 stream.Write(new byte[] { 9, 9 }, 2, number);
@@ -106,6 +107,30 @@ namespace Tests
             finally
             {
                 Marshal.FreeHGlobal(number);
+            }
+        }
+
+        [Fact]
+        public void OleVerbIsReadWhereNativeCodeLaysItOut()
+        {
+            IntPtr name = Marshal.StringToHGlobalUni("Open");
+            IntPtr buffer = Marshal.AllocHGlobal(4 * IntPtr.Size);
+            try
+            {
+                Marshal.WriteInt32(buffer, 2);
+                Marshal.WriteIntPtr(buffer, IntPtr.Size, name);
+                Marshal.WriteInt32(buffer, 2 * IntPtr.Size, 8);
+                Marshal.WriteInt32(buffer, 2 * IntPtr.Size + 4, 3);
+                Assert.Equal(IntPtr.Size, Marshal.OffsetOf<OLEVERB>("VerbName").ToInt32());
+                OLEVERB verb = Marshal.PtrToStructure<OLEVERB>(buffer);
+                Assert.Equal("Open", verb.VerbName);
+                Assert.Equal(8u, verb.Flags);
+                Assert.Equal(3u, verb.Attributes);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+                Marshal.FreeHGlobal(name);
             }
         }
 
