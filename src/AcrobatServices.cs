@@ -30,8 +30,8 @@ public class AcrobatServices : IDisposable
     #region CAcroPDDoc
     [Guid("9B4CD3E7-4981-101B-9CA8-9240CE2738AE")]
     [ComImport]
-    [TypeLibType((short)0x1000)]
-    [InterfaceType((short)2)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     private interface CAcroPDDoc
     {
         /// <summary>
@@ -161,8 +161,8 @@ public class AcrobatServices : IDisposable
     /// CopyToClipboard take short zoom and origin values, so wider values must be narrowed before
     /// the call.
     /// </summary>
-    [TypeLibType((short)0x1000)]
-    [InterfaceType((short)2)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("9B4CD3EA-4981-101B-9CA8-9240CE2738AE")]
     [ComImport]
     private interface CAcroPDPage
@@ -249,8 +249,8 @@ public class AcrobatServices : IDisposable
     /// represented.
     /// </summary>
     [Guid("9B4CD3EC-4981-101B-9CA8-9240CE2738AE")]
-    [TypeLibType((short)0x1000)]
-    [InterfaceType((short)2)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImport]
     private interface CAcroPoint
     {
@@ -281,8 +281,8 @@ public class AcrobatServices : IDisposable
     /// </summary>
     [ComImport]
     [Guid("9B4CD3ED-4981-101B-9CA8-9240CE2738AE")]
-    [TypeLibType((short)0x1000)]
-    [InterfaceType((short)2)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     private interface CAcroRect
     {
         [DispId(1)]
@@ -375,12 +375,12 @@ public class AcrobatServices : IDisposable
         _pageNumber = pageNumber;
         _CurrentPage = (CAcroPDPage)_Document.AcquirePage(_pageNumber);
         if (_CurrentPage == null) throw new ArgumentNullException("Current page");
-        CAcroPoint _BitmapSize = (CAcroPoint)_CurrentPage.GetSize();
+        CAcroPoint pageSize = (CAcroPoint)_CurrentPage.GetSize();
         CAcroRect selectionRect = (CAcroRect)Activator.CreateInstance(Type.GetTypeFromProgID("AcroExch.Rect"));
         // A nonzero width can only enlarge the area, never crop it: for a page 612 wide, width 400
         // gives 612 and width 800 gives 800. Zero means "use page size".
-        if(width != 0) width = Math.Max(width, _BitmapSize.x); else width = _BitmapSize.x;
-        if(height != 0) height = Math.Max(height, _BitmapSize.y); else height = _BitmapSize.y;
+        if(width != 0) width = Math.Max(width, pageSize.x); else width = pageSize.x;
+        if(height != 0) height = Math.Max(height, pageSize.y); else height = pageSize.y;
         selectionRect.Left = 0;
         selectionRect.Top = 0;
         // Narrowed to short because CAcroRect holds shorts; values above 32767 wrap to negative.
@@ -389,8 +389,7 @@ public class AcrobatServices : IDisposable
         // The returned status is not checked; if nothing was copied, Clipboard.GetImage returns
         // null and that null is what callers receive.
         _CurrentPage.CopyToClipboard(selectionRect, 0, 0, (short)zoomLevel);
-        System.Drawing.Image result = Clipboard.GetImage();
-        return result;
+        return Clipboard.GetImage();
     }
 
     #endregion
