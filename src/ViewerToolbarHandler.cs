@@ -141,10 +141,10 @@ namespace ECMCommander.UI.Preview
             this.m_rotateRight = new BarButtonItem() { Caption = "90° nach rechts", Name = "btnRotateRight", Glyph = Resources.rotate_right };
             this.m_zoomIn = new BarButtonItem() { Caption = "Zoom in", Name = "btnZoomIn", Glyph = Resources.zoom_in };
             this.m_zoomOut = new BarButtonItem() { Caption = "Zoom out", Name = "btnZoomOut", Glyph = Resources.zoom_out };
-            BarButtonItem panelBBI1 = new BarButtonItem() { Caption = "Drucken", Name = "btnPrint", Glyph = Resources.printer };
-            BarButtonItem panelBBI2 = new BarButtonItem() { Caption = "E-Mail", Name = "btnEmail", Glyph = Resources.email };
-            BarButtonItem panelBBI3 = new BarButtonItem() { Caption = "Speichern unter", Name = "btnSaveAs", Glyph = Resources.save };
-            BarButtonItem panelBBI5 = new BarButtonItem() { Caption = "Vorschau umschalten", Name = "btnTogglePreview", Glyph = Resources.page_white_acrobat, ButtonStyle=BarButtonStyle.Check };
+            BarButtonItem printButton = new BarButtonItem() { Caption = "Drucken", Name = "btnPrint", Glyph = Resources.printer };
+            BarButtonItem emailButton = new BarButtonItem() { Caption = "E-Mail", Name = "btnEmail", Glyph = Resources.email };
+            BarButtonItem saveAsButton = new BarButtonItem() { Caption = "Speichern unter", Name = "btnSaveAs", Glyph = Resources.save };
+            BarButtonItem togglePreviewButton = new BarButtonItem() { Caption = "Vorschau umschalten", Name = "btnTogglePreview", Glyph = Resources.page_white_acrobat, ButtonStyle=BarButtonStyle.Check };
             this.m_annotText = new BarButtonItem() { Caption = "Text", Name = "btnAnnotText" };
             this.m_annotStickyNote = new BarButtonItem() { Caption = "Sticky note", Name = "btnAnnotStickyNote" };
             this.m_annotRedaction = new BarButtonItem() { Caption = "Redaction", Name = "btnAnnotRedaction" };
@@ -167,10 +167,10 @@ namespace ECMCommander.UI.Preview
             // true starts a new group, which draws a separator before the item.
             m_bar.ItemLinks.Add(this.m_zoomIn, true);
             m_bar.ItemLinks.Add(this.m_zoomOut);
-            m_bar.ItemLinks.Add(panelBBI1,true);
-            m_bar.ItemLinks.Add(panelBBI2);
-            m_bar.ItemLinks.Add(panelBBI3);
-            m_bar.ItemLinks.Add(panelBBI5,true);
+            m_bar.ItemLinks.Add(printButton,true);
+            m_bar.ItemLinks.Add(emailButton);
+            m_bar.ItemLinks.Add(saveAsButton);
+            m_bar.ItemLinks.Add(togglePreviewButton,true);
             var link = m_bar.ItemLinks.Add(this.m_pageIndexItem);
             // Without UserDefine Width the fixed 58 px width is ignored.
             link.UserDefine = BarLinkUserDefines.Width;
@@ -288,14 +288,14 @@ namespace ECMCommander.UI.Preview
                 IRotatablePreviewControl prev = (IRotatablePreviewControl)m_site.ActiveViewerControl;
 
                 // Degrees: -90 turns left, +90 turns right.
-                float pdfrot = 0;
+                float degrees = 0;
 
                 if (left)
-                    pdfrot = -90;
+                    degrees = -90;
                 else
-                    pdfrot = 90;
+                    degrees = 90;
 
-                prev.Rotate(pdfrot);
+                prev.Rotate(degrees);
             }
         }
 
