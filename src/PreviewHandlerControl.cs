@@ -106,21 +106,17 @@ namespace ECMCommander.UI.Preview
                     RECT r = new RECT();
 
                     object instance = Activator.CreateInstance(t);
-                    IInitializeWithStream Iinit1 = null;
-                    IInitializeWithFile Iinit2 = null;
-                    IPreviewHandler Iprev = (IPreviewHandler)instance;
+                    IInitializeWithStream initWithStream = null;
+                    IInitializeWithFile initWithFile = null;
+                    IPreviewHandler previewHandler = (IPreviewHandler)instance;
                     ManagedIStream istream = null;
-                    IObjectWithSite IobjSite = (IObjectWithSite)instance;
+                    IObjectWithSite objectWithSite = (IObjectWithSite)instance;
                     // The handler is sited before initialization so it can reach its frame during
                     // Initialize.
-                    IobjSite.SetSite(this);
+                    objectWithSite.SetSite(this);
 
                     r.bottom = ClientRectangle.Height;
                     r.right = ClientRectangle.Width;
-
-                    Guid GUID_InitializeWithStream = typeof(IInitializeWithStream).GUID;
-
-                    Guid GUID_InitializeWithFile = typeof(IInitializeWithFile).GUID;
 
                     // Collects the first initialization or preview failure so the handler can be
                     // released instead of shown.
@@ -130,11 +126,11 @@ namespace ECMCommander.UI.Preview
                     {
                         // The cast throws when the handler lacks stream support, which sends
                         // control to the file-based path below.
-                        Iinit1 = (IInitializeWithStream)instance;
+                        initWithStream = (IInitializeWithStream)instance;
                         try
                         {
                             istream = new ManagedIStream(m_fileName);
-                            Iinit1.Initialize(istream, 0);
+                            initWithStream.Initialize(istream, 0);
                         }
                         catch (Exception e)
                         {
@@ -146,8 +142,8 @@ namespace ECMCommander.UI.Preview
                         try
                         {
                             // IInitializeWithStream failed, so initialize with IInitializeWithFile
-                            Iinit2 = (IInitializeWithFile)instance;
-                            Iinit2.Initialize(m_fileName, 0);
+                            initWithFile = (IInitializeWithFile)instance;
+                            initWithFile.Initialize(m_fileName, 0);
                         }
                         catch (Exception e1)
                         {
@@ -159,20 +155,20 @@ namespace ECMCommander.UI.Preview
                     // stored below, so later resize and focus calls skip it.
                     if (ex != null)
                     {
-                        if (Iprev != null)
+                        if (previewHandler != null)
                         {
-                            Marshal.ReleaseComObject(Iprev);
-                            Iprev = null;
+                            Marshal.ReleaseComObject(previewHandler);
+                            previewHandler = null;
                         }
                     }
                     else
                     {
-                        Iprev.SetWindow(this.Handle, ref r);
+                        previewHandler.SetWindow(this.Handle, ref r);
 
                         // Might throw DISP_E_MEMBERNOTFOUND
                         try
                         {
-                            Iprev.DoPreview();
+                            previewHandler.DoPreview();
                         }
                         catch (Exception e)
                         {
@@ -182,9 +178,9 @@ namespace ECMCommander.UI.Preview
 
                     // These fields are assigned even when DoPreview failed, so such a handler
                     // still gets resized, focused and unloaded.
-                    m_previewHandler = Iprev;
+                    m_previewHandler = previewHandler;
                     m_istream = istream;
-                    m_objectSite = IobjSite;
+                    m_objectSite = objectWithSite;
                 }
             }
         }
