@@ -35,7 +35,7 @@ namespace ECMCommander.UI.Preview
             MapDataProviderBase mapDataProvider = null;
             if (!string.IsNullOrEmpty(bingAPIKey))
             {
-                mapDataProvider = (MapDataProviderBase)new DevExpress.XtraMap.BingMapDataProvider()
+                mapDataProvider = new DevExpress.XtraMap.BingMapDataProvider()
                 {
                     BingKey = bingAPIKey,
                     Kind = DevExpress.XtraMap.BingMapKind.Road
@@ -45,7 +45,7 @@ namespace ECMCommander.UI.Preview
             else
             {
                 mapDataProvider = new OpenStreetMapDataProvider();
-                OpenStreetMapDataProvider omProvider = (OpenStreetMapDataProvider)(object)mapDataProvider;
+                OpenStreetMapDataProvider omProvider = (OpenStreetMapDataProvider)mapDataProvider;
                 omProvider.WebRequest += new MapWebRequestEventHandler(OmdProvider_WebRequest);
                 omProvider.TileUriTemplate = "https://{0}.tile.openstreetmap.org/{1}/{2}/{3}.png";
             }
@@ -59,9 +59,9 @@ namespace ECMCommander.UI.Preview
             mapControl1.Layers.Add(imageLayer);
             imageLayer.Error += new MapErrorEventHandler(ImageLayer_Error);
 
-            VectorItemsLayer svgVectorLayer = new VectorItemsLayer();
-            mapControl1.Layers.Add(svgVectorLayer);
-            m_mainLayer = svgVectorLayer;
+            VectorItemsLayer vectorLayer = new VectorItemsLayer();
+            mapControl1.Layers.Add(vectorLayer);
+            m_mainLayer = vectorLayer;
 
             m_layerInitted = true;
         }
