@@ -35,10 +35,9 @@ namespace ECMCommander.UI.Preview
 
             try
             {                
-                string VLCLibPath = null;
                 // VLCLIBPATH overrides the default VideoLAN\VLC folder under Program Files, which
                 // is the folder that matches the process bitness.
-                VLCLibPath = Environment.GetEnvironmentVariable("VLCLIBPATH");
+                string VLCLibPath = Environment.GetEnvironmentVariable("VLCLIBPATH");
                 if (string.IsNullOrEmpty(VLCLibPath))
                 {
                     VLCLibPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), @"VideoLAN\VLC");

@@ -21,8 +21,8 @@ namespace ECMCommander.UI.Preview
 			result.aulPropTag = new uint[result.cValues];
 			for(int i = 0; i < result.cValues; i++)
 			{
-				int size = Marshal.SizeOf(typeof(int)) * (i+1);
-				result.aulPropTag[i] = (uint)Marshal.ReadInt32(ptr, size);
+				int offset = Marshal.SizeOf(typeof(int)) * (i+1);
+				result.aulPropTag[i] = (uint)Marshal.ReadInt32(ptr, offset);
 			}
 
 			return result;
